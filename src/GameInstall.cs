@@ -136,7 +136,7 @@ namespace TARS_Config
                             installState = InstallState.differentVersion;
                             break;
                         }
-                        else if (matchStatus != MatchStatus.fileMissing)
+                        else if (matchStatus != MatchStatus.fileNotFound)
                         {
                             break;
                         }
