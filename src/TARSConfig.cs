@@ -129,7 +129,6 @@ namespace TARS_Config
         {
             FileSpec assemblySpec = null;
             installPath = gameInstall.findInstall(searchPath, ref assemblySpec);
-            gameInstall.setInstallPath(installPath);
         }
 
         private bool gameFound()
