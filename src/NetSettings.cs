@@ -70,7 +70,7 @@ namespace TARS_Config
         }
 
         /// <summary>
-        /// The flags change only when a box loses focus and start out valid.
+        /// The flags change when a box loses focus or Defaults fills it, and start out valid.
         /// </summary>
         private void onValidatePort(object sender, CancelEventArgs e)
         {
@@ -82,12 +82,14 @@ namespace TARS_Config
         }
 
         /// <summary>
-        /// Defaults only fills the boxes; the values take effect on OK.
+        /// Defaults only fills and validates the boxes; the values take effect on OK.
         /// </summary>
         private void buttonDefault_Click(object sender, EventArgs e)
         {
             this.textHost.Text = PluginSettings.defaultNetworkHost;
             this.textPort.Text = PluginSettings.defaultNetworkPort.ToString();
+            this.hostValid = TARSConfig.validateHostField(textHost);
+            this.portValid = TARSConfig.validatePortField(textPort);
             this.Update();
         }
 

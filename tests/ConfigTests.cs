@@ -131,6 +131,27 @@ namespace TARS_Config.Tests
         }
 
         [Fact]
+        public void NetworkDefaultsReplaceAnInvalidPortOnOK()
+        {
+            using (NetSettings dialog = new NetSettings())
+            {
+                dialog.setValues("127.0.0.1", 50000);
+                dialog.Show();
+                TextBox port = (TextBox)dialog.Controls["textPort"];
+                port.Focus();
+                port.Text = "99999";
+                dialog.Controls["textHost"].Focus();
+                ((Button)dialog.Controls["buttonDefault"]).PerformClick();
+                ((Button)dialog.Controls["buttonOK"]).PerformClick();
+                string host = null;
+                int value = 0;
+                dialog.getValues(ref host, ref value);
+                Assert.Equal(PluginSettings.defaultNetworkPort, value);
+                Assert.Equal(PluginSettings.defaultNetworkHost, host);
+            }
+        }
+
+        [Fact]
         public void ValidatorsTakePortsAndAddressesAndMarkTheRest()
         {
             TextBox box = new TextBox();
