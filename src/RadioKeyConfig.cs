@@ -220,6 +220,7 @@ namespace TARS_Config
 			RadioKeyConfig.KeyConfigEventArgs args = new RadioKeyConfig.KeyConfigEventArgs();
 			keyReq.ShowDialog();
 			TARSInputComboDescription kb = keyReq.getComboDescription();
+			keyReq.Dispose();
 			// A cancelled or empty pick keeps the previous combo and raises no event.
 			if (!kb.isEmpty())
 			{

@@ -261,6 +261,7 @@ namespace TARS_Config
             netSettings.setValues(settings.networkHost, settings.networkPort);
             netSettings.ShowDialog(this);
             netSettings.getValues(ref settings.networkHost, ref settings.networkPort);
+            netSettings.Dispose();
             settings.saveNetwork();
             if (installPath != null && gameInstall.findTARS(installPath) == InstallState.OK)
             {
