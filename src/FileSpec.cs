@@ -110,7 +110,7 @@ namespace TARS_Config
 
 		private string computeHash(string path)
 		{
-			FileStream fs;
+			FileStream fs = null;
 			byte [] tmp;
 			MD5CryptoServiceProvider md5;
 			
@@ -121,10 +121,19 @@ namespace TARS_Config
 				tmp = md5.ComputeHash(fs);
 				fs.Close();
 			}
+			catch (FileNotFoundException)
+			{
+				// A missing file is left to the caller, which reports it as not found.
+				throw;
+			}
 			catch
 			{
-				// On any open or read failure the hash becomes one zero byte, "00". That can never
-				// equal a 32-character MD5 string, so the file counts as not matching.
+				// On any other open or read failure the hash becomes one zero byte, "00". That can
+				// never equal a 32-character MD5 string, so the file counts as not matching.
+				if (fs != null)
+				{
+					fs.Close();
+				}
 				tmp = new byte[1];
 			}
 

@@ -232,8 +232,8 @@ namespace TARS_Config
                 File.Delete(Path.Combine(targetPath, coreLuacSpec.getName()));
                 File.Delete(Path.Combine(targetPath, exporterSpec.getName()));
                 File.Delete(Path.Combine(exportLuaFolder, exportFile));
-                // A null replacement deletes the dofile line together with its surrounding line
-                // breaks.
+                // A null replacement deletes the dofile line together with the line breaks before
+                // it.
                 fileReplaceMatch(Path.Combine(exportLuaFolder, exportLua), exportFileMatch(), null, false);
                 this.changeExportSetting(installPath, exportOn);
             }
@@ -364,7 +364,7 @@ namespace TARS_Config
 
             try
             {
-                enabled = fileCheckRegexMatch(path, @"[^\-]*EnableExportScript\s*=\s*true");
+                enabled = fileCheckRegexMatch(path, @"^[^\-]*EnableExportScript\s*=\s*true");
             }
             catch (System.Exception err)
             {
@@ -382,7 +382,7 @@ namespace TARS_Config
             try
             {
                 // exportFile goes into the pattern unescaped, so its dot matches any character.
-                inFile = fileCheckRegexMatch(path, @"[^\-]*dofile.*" + exportFile);
+                inFile = fileCheckRegexMatch(path, @"^[^\-]*dofile.*" + exportFile);
             }
             catch (System.Exception err)
             {
@@ -442,7 +442,7 @@ namespace TARS_Config
         private Boolean fileReplaceMatch(string filePath, string regex, string replacement, Boolean add)
         {
             StreamReader sr;
-            StreamWriter sw;
+            StreamWriter sw = null;
             FileStream fs;
             string backupPath = filePath + ".tmp";
             string lineIn = "";
@@ -497,7 +497,12 @@ namespace TARS_Config
             }
             catch (System.Exception se)
             {
-                // Something went wrong with replacing, so revert
+                // Something went wrong with replacing, so close both files and revert
+                fs.Close();
+                if (sw != null)
+                {
+                    sw.Close();
+                }
                 File.Copy(backupPath, filePath, true);
                 throw se;
             }
@@ -515,7 +520,7 @@ namespace TARS_Config
         private void correctLineFormats(ref string content)
         {
             // Ensure all EOL are CR / LF
-            content = Regex.Replace(content, "([^\r])\n", "$1\r\n");
+            content = Regex.Replace(content, "(?<!\r)\n", "\r\n");
         }
 
         private Boolean fileReplaceMatchedLineOld(string filePath, string regex, string replacement, Boolean add, Boolean finalLF)
@@ -584,12 +589,12 @@ namespace TARS_Config
         }
 
         /// <summary>
-        /// The pattern also consumes the line breaks on both sides of the dofile line, so the line
-        /// that exportFileLine appends is removed whole.
+        /// The pattern matches an uncommented dofile line with the line breaks before it, so the
+        /// line that exportFileLine appends is removed whole and the lines around it stay apart.
         /// </summary>
         private string exportFileMatch()
         {
-            return @"[\r\n]*dofile.*" + exportFile + ".*[\r\n]*";
+            return @"(?m)[\r\n]*^[^\-\r\n]*dofile.*" + exportFile + @"[^\r\n]*";
         }
         /// <summary>
         /// Leading and trailing CR/LF keep the appended line from joining the last existing line.

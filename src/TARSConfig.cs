@@ -202,7 +202,7 @@ namespace TARS_Config
                         appLocator.setStatus("TARS not installed or a different version", Color.DarkOrange);
                         break;
                     default:
-                        appLocator.setStatus("TARS installation incomplete", Color.Red);
+                        appLocator.setStatus("TARS not installed or incomplete", Color.Red);
                         break;
                 }
             }

@@ -29,7 +29,8 @@ namespace TARS_Config.Tests
             Assert.False(spec.match(path, ref status));
             Assert.Equal(MatchStatus.fileIncorrect, status);
             File.Delete(path);
-            Assert.Equal("00", new FileSpec(path).getMD5());
+            Assert.False(spec.match(path, ref status));
+            Assert.Equal(MatchStatus.fileNotFound, status);
         }
 
         [Fact]

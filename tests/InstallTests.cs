@@ -65,7 +65,7 @@ namespace TARS_Config.Tests
         }
 
         [Fact]
-        public void FindTarsTellsADifferentFileFromAMissingScript()
+        public void FindTarsTellsADifferentFileFromAMissingOne()
         {
             using (Sim sim = new Sim())
             {
@@ -77,6 +77,27 @@ namespace TARS_Config.Tests
                 new TARSConfig(PluginArgs.install);
                 File.Delete(sim.file("Config", "Export", "TARSExport.lua"));
                 Assert.Equal(InstallState.corrupted, game.findTARS(sim.game));
+                new TARSConfig(PluginArgs.install);
+                File.Delete(sim.file("TARS", "tarsexporter.luac"));
+                Assert.Equal(InstallState.corrupted, game.findTARS(sim.game));
+            }
+        }
+
+        [Fact]
+        public void InstallAndRemoveLeaveCommentedLinesAndKeepTheOthersApart()
+        {
+            using (Sim sim = new Sim())
+            {
+                string comment = "-- dofile(\"./Config/Export/TARSExport.lua\")\r\n";
+                File.WriteAllText(sim.file("Config", "Export", "Export.lua"), comment + "a = 1\r\n");
+                File.WriteAllText(sim.file("Config", "Export", "config.lua"), "--EnableExportScript = true\r\nEnableExportScript = false\r\n");
+                new TARSConfig(PluginArgs.install);
+                Assert.Equal(2, dofileLines(sim));
+                Assert.Contains("\nEnableExportScript = true", sim.read("Config", "Export", "config.lua"));
+
+                File.WriteAllText(sim.file("Config", "Export", "Export.lua"), comment + "a = 1\r\ndofile(\"./Config/Export/TARSExport.lua\")\r\nb = 2\r\n");
+                new TARSConfig(PluginArgs.remove);
+                Assert.Equal(comment + "a = 1\r\nb = 2\r\n", sim.read("Config", "Export", "Export.lua"));
             }
         }
 
