@@ -23,7 +23,7 @@ namespace TARS_Config
         private TextBox textHost;
         private Button buttonOK;
         private TextBox textPort;
-        private Label label1;
+        private Label labelIntro;
         private Button buttonDefault;
 
         public NetSettings()
@@ -55,11 +55,11 @@ namespace TARS_Config
             {
                 if (this.hostValid)
                 {
-                    this.host = this.textHost.Text.ToString();
+                    this.host = this.textHost.Text;
                 }
                 if (this.portValid)
                 {
-                    this.port = Int32.Parse(this.textPort.Text.ToString());
+                    this.port = Int32.Parse(this.textPort.Text);
                 }
             }
             catch
@@ -110,7 +110,7 @@ namespace TARS_Config
             this.textHost = new TextBox();
             this.buttonOK = new Button();
             this.textPort = new TextBox();
-            this.label1 = new Label();
+            this.labelIntro = new Label();
             this.buttonDefault = new Button();
             this.SuspendLayout();
             // 
@@ -158,14 +158,14 @@ namespace TARS_Config
             this.textPort.TabIndex = 2;
             this.textPort.Validating += new CancelEventHandler(this.onValidatePort);
             // 
-            // label1
+            // labelIntro
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new Point(12, 9);
-            this.label1.Name = "label1";
-            this.label1.Size = new Size(207, 26);
-            this.label1.TabIndex = 5;
-            this.label1.Text = "The TARS Teamspeak 3 plugin will listen \r\non the following network address and port:";
+            this.labelIntro.AutoSize = true;
+            this.labelIntro.Location = new Point(12, 9);
+            this.labelIntro.Name = "labelIntro";
+            this.labelIntro.Size = new Size(207, 26);
+            this.labelIntro.TabIndex = 5;
+            this.labelIntro.Text = "The TARS Teamspeak 3 plugin will listen \r\non the following network address and port:";
             // 
             // buttonDefault
             // 
@@ -183,7 +183,7 @@ namespace TARS_Config
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(235, 138);
             this.Controls.Add(this.buttonDefault);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.labelIntro);
             this.Controls.Add(this.textPort);
             this.Controls.Add(this.buttonOK);
             this.Controls.Add(this.textHost);
