@@ -74,8 +74,7 @@ namespace TARS_Config
 			}
 			catch(Exception ex)
 			{
-				Type t = ex.GetType();
-				if (t == typeof(System.IO.FileNotFoundException))
+				if (ex.GetType() == typeof(System.IO.FileNotFoundException))
 				{
 					status = MatchStatus.fileNotFound;
 				}
@@ -111,14 +110,14 @@ namespace TARS_Config
 		private string computeHash(string path)
 		{
 			FileStream fs = null;
-			byte [] tmp;
+			byte [] hash;
 			MD5CryptoServiceProvider md5;
 			
 			try
 			{
 				fs = new FileStream(path, FileMode.Open, FileAccess.Read);
 				md5 = new MD5CryptoServiceProvider();
-				tmp = md5.ComputeHash(fs);
+				hash = md5.ComputeHash(fs);
 				fs.Close();
 			}
 			catch (FileNotFoundException)
@@ -134,10 +133,10 @@ namespace TARS_Config
 				{
 					fs.Close();
 				}
-				tmp = new byte[1];
+				hash = new byte[1];
 			}
 
-			return bytesToHex(tmp);
+			return bytesToHex(hash);
 		}
 
 		// convert bin to hex string

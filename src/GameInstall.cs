@@ -307,7 +307,7 @@ namespace TARS_Config
             // Since we don't matter where in the file we start, we'll open and look for a match.
             StreamReader sr = new StreamReader(filePath);
             string lineIn;
-            string tmp = null;
+            string value = null;
 
             while ((lineIn = sr.ReadLine()) != null)
             {
@@ -318,15 +318,13 @@ namespace TARS_Config
                 {
                     if (match.Groups.Count > 2)
                     {
-                        Group g1 = match.Groups[2];
-                        Capture c1 = g1.Captures[0];
-                        tmp = Regex.Replace(c1.ToString(), "\"", "");
+                        value = Regex.Replace(match.Groups[2].Value, "\"", "");
                     }
                     break;
                 }
             }
             sr.Close();
-            return tmp;
+            return value;
         }
 
         /// <summary>
@@ -445,7 +443,7 @@ namespace TARS_Config
             StreamWriter sw = null;
             FileStream fs;
             string backupPath = filePath + ".tmp";
-            string lineIn = "";
+            string content;
             Match match;
             Boolean matchFound = false;
 
@@ -463,13 +461,13 @@ namespace TARS_Config
             {
                 sw = new StreamWriter(filePath, false);
 
-                lineIn += sr.ReadToEnd();
+                content = sr.ReadToEnd();
                 // Line endings are normalised before matching so the CR/LF patterns behave the
                 // same on LF-only files.
-                correctLineFormats(ref lineIn);
+                correctLineFormats(ref content);
 
                 // See if the search is found in the file
-                match = Regex.Match(lineIn, regex);
+                match = Regex.Match(content, regex);
                 if (match.Success)
                 {
                     // A null replacement turns the replace into a delete.
@@ -477,7 +475,7 @@ namespace TARS_Config
                     {
                         replacement = "";
                     }
-                    lineIn = Regex.Replace(lineIn, regex, replacement);
+                    content = Regex.Replace(content, regex, replacement);
                     matchFound = true;
                 }
 
@@ -486,9 +484,9 @@ namespace TARS_Config
                 {
                     // Appended with no separator, so callers pass text that starts with its own
                     // line break.
-                    lineIn += replacement;
+                    content += replacement;
                 }
-                sw.Write(lineIn);
+                sw.Write(content);
 
                 sw.Flush();
                 sw.Close();

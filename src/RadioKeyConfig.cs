@@ -219,13 +219,13 @@ namespace TARS_Config
 			KeyRequest keyReq = new KeyRequest();
 			RadioKeyConfig.KeyConfigEventArgs args = new RadioKeyConfig.KeyConfigEventArgs();
 			keyReq.ShowDialog();
-			TARSInputComboDescription kb = keyReq.getComboDescription();
+			TARSInputComboDescription combo = keyReq.getComboDescription();
 			keyReq.Dispose();
 			// A cancelled or empty pick keeps the previous combo and raises no event.
-			if (!kb.isEmpty())
+			if (!combo.isEmpty())
 			{
-				inputCombo = kb;
-				textBoxRadioKey.Text = kb.getVerboseDescription();
+				inputCombo = combo;
+				textBoxRadioKey.Text = combo.getVerboseDescription();
 				this.Update();
 				args.rk = this;
 				args.cbOnly = false;
